@@ -80,7 +80,6 @@ namespace CLS {
 			};
 			Paint += (o, e) => CLSGlobals.Ausgabezwang = true;
 			Resize += (o, e) => BGlobals.SymbolSize = (WindowState == FormWindowState.Minimized);
-			// no nested steps
 			Takt.Tick += (o, e) => { Takt.Stop(); CLIFES_Objekt.CLifeS(); Takt.Start(); };
 		}
 
@@ -214,6 +213,7 @@ namespace CLS {
 			CLSGlobals.ZellenAnz += 2 * C.MatrixX[i] - 1;
 			C.NeueEingabe = 0;
 			Vorher = null;
+			CLSGlobals.konstant = CLSGlobals.alternierend = CLSGlobals.ausgestorben = false;
 			CLSGlobals.ColorLIFESound.Invalidate();
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for Managed DirectX (Windows only): plays silently, as long as the samples would sound.
+// Stand-in for Managed DirectX (Windows only, not served): silent, plays as long as samples last.
 using System;
 
 namespace Microsoft.DirectX.DirectSound {

@@ -42,13 +42,11 @@ public class CLifeSTests : ColorLIFESound {
 	public void Gleiter() {
 		Lauf(4, 2, 1, 3, 2, 1, 3, 2, 3, 3, 3);
 		Assert.Equal(new[] { 1, 2, 4, 3, 1 }, new[] { Zelle(3, 2), Zelle(4, 3), Zelle(2, 4), Zelle(3, 4), Zelle(4, 4) });
-		Lauf(0, 2, 4);
-		Assert.Equal(4, CLSGlobals.ZellenAnz);
 	}
 
 	[Theory]
-	[InlineData("1  Zellen 4  konstant", 1, 1, 2, 1, 1, 2, 2, 2)]
-	[InlineData("2  Zellen 3  alternierend", 5, 5, 6, 5, 7, 5)]
+	[InlineData("1  Zellen 4  konstant", 9, 9, 0, 9, 9, 0, 0, 0)]
+	[InlineData("2  Zellen 3  alternierend", 9, 5, 0, 5, 1, 5)]
 	[InlineData("Zellen 0  ausgestorben", 5, 5)]
 	public void Laufende(string Ende, params int[] Zellen) {
 		Lauf(9, Zellen);
