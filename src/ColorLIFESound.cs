@@ -46,8 +46,8 @@ namespace CLS {
 		}
 
 		public void StatusBarText(int Felder, int Aktion, bool konstant, bool alternierend, bool ausgestorben, int Generation, int ZellenAnz, Point MausZellenPos, int Gestalten_Neu) {
-			StatusBar.Text = ((Aktion == 4) ? "Eingabe" : "Lauf") + "  Generation " + Generation + "  Zellen " + ZellenAnz
-				+ (konstant ? "  konstant" : "") + (alternierend ? "  alternierend" : "") + (ausgestorben ? "  ausgestorben" : "");
+			StatusBar.Text = ((Aktion == 4) ? "Eingabe" : "Lauf") + " Generation " + Generation + " Zellen " + ZellenAnz
+				+ (konstant ? " konstant" : "") + (alternierend ? " alternierend" : "") + (ausgestorben ? " ausgestorben" : "");
 		}
 	}
 
@@ -65,7 +65,7 @@ namespace CLS {
 			CLIFES_Objekt.CLSProcs = new CLIFES_PROCS { StatusBar = StatusBar };
 			for(int i = 0; i < 16; i++) CLSGlobals.ZPalAnwender[3 + 16 * i] = Color.FromArgb(i * 15, 120 - i * 5, 255 - i * 15);
 			CLIFES_Objekt.CLSProcs.Schattierungen(CLSGlobals.ZPalAnwender, false, CLSGlobals.Farbschrw_rot, CLSGlobals.Farbschrw_gruen, CLSGlobals.Farbschrw_blau);
-			CLSGlobals.ZPalAnwender[0] = Color.Black;
+			BackColor = CLSGlobals.ZPalAnwender[0] = Color.Black;
 			CLSGlobals.ZellenPal = CLSGlobals.ZPalAnwender;
 
 			Text = CLIFES_TEXTE.ProjektTexte[BGlobals.User_Language - 1, 0];

@@ -45,9 +45,9 @@ public class CLifeSTests : ColorLIFESound {
 	}
 
 	[Theory]
-	[InlineData("1  Zellen 4  konstant", 9, 9, 0, 9, 9, 0, 0, 0)]
-	[InlineData("2  Zellen 3  alternierend", 9, 5, 0, 5, 1, 5)]
-	[InlineData("Zellen 0  ausgestorben", 5, 5)]
+	[InlineData("1 Zellen 4 konstant", 9, 9, 0, 9, 9, 0, 0, 0)]
+	[InlineData("2 Zellen 3 alternierend", 9, 5, 0, 5, 1, 5)]
+	[InlineData("Zellen 0 ausgestorben", 5, 5)]
 	public void Laufende(string Ende, params int[] Zellen) {
 		Lauf(9, Zellen);
 		Assert.EndsWith(Ende, StatusBar.Text);
