@@ -71,7 +71,7 @@ namespace CLS {
 					SystemSounds.Exclamation.Play();
 					MessageBox.Show(CLIFES_TEXTE.MessageBoxTexte[BGlobals.User_Language-1, 2], CLIFES_TEXTE.ProjektTexte[BGlobals.User_Language-1, 0], MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
 					CLSGlobals.GenNull = false;
-					CLSGlobals.ColorLIFESound.ProgrammMenueOnClick((MenuItem)BGlobals.BasisHauptMenue.MenuItems[0].MenuItems[4], new EventArgs());
+					CLSGlobals.ColorLIFESound.ProgrammMenueOnClick(BGlobals.BasisHauptMenue.MenuItems[0].MenuItems[4], new EventArgs());
 					return;
 				}
 
