@@ -21,10 +21,9 @@ namespace Microsoft.DirectX.DirectSound {
 	public class SecondaryBuffer {
 		private readonly BufferDescription Beschreibung;
 		private DateTime Ende;
-		public Array Daten;
 
 		public SecondaryBuffer(BufferDescription Beschreibung, Device Geraet) { this.Beschreibung = Beschreibung; }
-		public void Write(int Offset, Array Daten, LockFlag Flags) { this.Daten = Daten; }
+		public void Write(int Offset, Array Daten, LockFlag Flags) { }
 		public void Play(int Prioritaet, BufferPlayFlags Flags) { Ende = DateTime.Now.AddSeconds((double)Beschreibung.BufferBytes / Beschreibung.Format.AverageBytesPerSecond); }
 		public BufferStatus Status => new BufferStatus { Playing = DateTime.Now < Ende };
 	}
